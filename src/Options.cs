@@ -137,9 +137,9 @@ namespace OpenInDB
             Application.Exit();
         }
         /// <summary>
-        /// Same content as Program.WriteDBini. "mount c ." mounts DOSBox's working folder, and the
-        /// trailing exit closes DOSBox once the editor quits. On failure the error is shown and
-        /// appended to a log in the app folder.
+        /// Same content as Program.WriteDBini, but with the chosen captures folder. "mount c ."
+        /// mounts DOSBox's working folder, and the trailing exit closes DOSBox once the editor
+        /// quits. On failure the error is shown and appended to a log in the app folder.
         /// </summary>
         private static void WriteDBini()
         {
@@ -152,7 +152,7 @@ namespace OpenInDB
              "\r\n" +
              "[dosbox]\r\n" +
              "machine= svga_s3\r\n" +
-             "captures= Captures\r\n" +
+             $"captures= {captures}\r\n" +
              "\r\n" +
              "[render]\r\n" +
              "scaler= normal3x\r\n" +
@@ -323,7 +323,7 @@ namespace OpenInDB
             this.doNotAskChkBox.Name = "doNotAskChkBox";
             this.doNotAskChkBox.Size = new Size(192, 17);
             this.doNotAskChkBox.TabIndex = 1140;
-            this.doNotAskChkBox.Text = "Check for Missing Options Shortcut";
+            this.doNotAskChkBox.Text = "Do Not Check for Missing Options Shortcut";
             this.doNotAskChkBox.UseVisualStyleBackColor = true;
             this.doNotAskChkBox.CheckedChanged += new EventHandler(this.DoNotAskChkBox_CheckedChanged);
             //

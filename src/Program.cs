@@ -103,8 +103,8 @@ namespace OpenInDB
         }
 
         /// <summary>
-        /// Writes the same db.ini as Options.WriteDBini, overwriting any file present. Main calls
-        /// it only when the file is missing.
+        /// Writes db.ini with the app's Captures folder, overwriting any file present, where
+        /// Options.WriteDBini writes the chosen folder. Main calls it only when the file is missing.
         /// </summary>
         private static void WriteDBini()
         {
