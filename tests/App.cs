@@ -71,12 +71,12 @@ namespace OpenInDB.Tests
             Ends(Start(args));
         }
 
-        /// <summary>Waits for a visible window whose title matches, then sends it the keys.</summary>
+        /// <summary>Waits for a visible window whose title matches, focuses it and types the keys.</summary>
         public static void Answer(string title, string keys)
         {
             string window = Xdo($"search --sync --onlyvisible --name \"{title}\"");
             System.Threading.Thread.Sleep(500);
-            Xdo($"key --window {window} {keys}");
+            Xdo($"windowfocus --sync {window} key --window {window} {keys}");
         }
 
         public static Process Exec(string file, string args)

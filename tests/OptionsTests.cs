@@ -12,7 +12,7 @@ namespace OpenInDB.Tests
     /// Options in the tests' own process, its controls reached by reflection, its settings kept in
     /// a folder of the tests' own.
     /// </summary>
-    public class OptionsTests
+    public class OptionsTests : IDisposable
     {
         private static readonly string localAppData = App.NewFolder();
         private static readonly string appPath = Path.GetDirectoryName(new Uri(typeof(Options).Assembly.CodeBase).AbsolutePath);
@@ -24,6 +24,12 @@ namespace OpenInDB.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", App.NewFolder());
             Environment.SetEnvironmentVariable("LocalAppData", localAppData);
             settings = (ApplicationSettingsBase)typeof(Options).Assembly.GetType("OpenInDB.Properties.Settings").GetProperty("Default").GetValue(null);
+        }
+
+        /// <summary>Lets the closed windows go from the display, where other tests look for windows.</summary>
+        public void Dispose()
+        {
+            Application.DoEvents();
         }
 
         private static T Control<T>(Options options, string name)

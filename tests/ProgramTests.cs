@@ -53,7 +53,7 @@ namespace OpenInDB.Tests
         {
             App app = new App();
             app.LinkDosBox();
-            // XTEST lets go of a key when the client that holds it ends.
+            // XTEST may let go of a key when the client that pressed it ends, so that client stays.
             var ctrl = App.Exec("xdotool", "keydown ctrl sleep 20");
             System.Diagnostics.Process program;
             try
@@ -65,6 +65,7 @@ namespace OpenInDB.Tests
             finally
             {
                 ctrl.Kill();
+                App.Xdo("keyup ctrl");
             }
             Assert.False(File.Exists(app.In("db.ini")));
             App.Answer(App.OptionsWindow, "Tab Tab Tab Tab space");  // Cancel
