@@ -71,12 +71,13 @@ namespace OpenInDB.Tests
             Ends(Start(args));
         }
 
-        /// <summary>Waits for a visible window whose title matches, focuses it and types the keys.</summary>
+        /// <summary>Waits for a visible window whose title matches, then sends it the keys.</summary>
         public static void Answer(string title, string keys)
         {
             string window = Xdo($"search --sync --onlyvisible --name \"{title}\"");
+            Assert.True(window != "", $"no window {title}");
             System.Threading.Thread.Sleep(500);
-            Xdo($"windowfocus --sync {window} key --window {window} {keys}");
+            Xdo($"key --window {window} {keys}");
         }
 
         public static Process Exec(string file, string args)
@@ -89,7 +90,6 @@ namespace OpenInDB.Tests
             Process xdotool = Exec("timeout", "30 xdotool " + args);
             string output = xdotool.StandardOutput.ReadToEnd().Trim();
             xdotool.WaitForExit();
-            Assert.True(xdotool.ExitCode == 0, $"xdotool {args}");
             return output.Split('\n')[0];
         }
     }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace OpenInDB.Tests
@@ -102,6 +103,18 @@ namespace OpenInDB.Tests
             App.Ends(program);
             Assert.False(File.Exists(app.Shortcut));
             app.Run();
+        }
+
+        [Fact]
+        public void Prompt_AShortcutThatCannotBeCreated_IsShownAndLogged()
+        {
+            App app = new App();
+            Directory.CreateDirectory(app.Shortcut);  // a folder where the shortcut goes
+            var program = app.Start();
+            App.Answer(App.Prompt, "Return");  // Yes
+            App.Answer("^Error$", "Return");
+            App.Ends(program);
+            Assert.StartsWith("Error: ", File.ReadAllText(Directory.GetFiles(app.Dir, "*_error.log").Single()));
         }
     }
 }
