@@ -15,8 +15,8 @@ namespace OpenInDB
     /// </summary>
     public class MsgBox : Form
     {
-        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
-        private static string appPath = Path.GetDirectoryName(assembPath).Replace("%20", " ");
+        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
+        private static string appPath = Path.GetDirectoryName(assembPath);
         private static string appFilePath = Process.GetCurrentProcess().MainModule.FileName;
         private static string appBaseName = Path.GetFileNameWithoutExtension(appFilePath);
         private static string optionsLinkName = $"{appBaseName} Options.lnk";
@@ -61,9 +61,15 @@ namespace OpenInDB
             {
                 string errorMsg = $@"Error: {ex.Message}";
                 MessageBox.Show(errorMsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                using (StreamWriter sw = new StreamWriter($@"{appPath}\{Program.fileLegalAppTitle}_error.log", true))
+                try
                 {
-                    sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    using (StreamWriter sw = new StreamWriter($@"{appPath}\{Program.fileLegalAppTitle}_error.log", true))
+                    {
+                        sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    }
+                }
+                catch
+                {
                 }
             }
         }

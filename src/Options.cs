@@ -15,12 +15,11 @@ namespace OpenInDB
     /// </summary>
     public class Options : Form
     {
-        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
+        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
         /// <summary>
-        /// CodeBase's AbsolutePath keeps URI escaping, so "%20" is turned back into spaces to get a
-        /// usable folder path.
+        /// CodeBase is a URI: its LocalPath is the folder path unescaped, with a share's server name.
         /// </summary>
-        private static string appPath = Path.GetDirectoryName(assembPath).Replace("%20", " ");
+        private static string appPath = Path.GetDirectoryName(assembPath);
         private static string dbPath = $@"{appPath}\DB.EXE";
         private static string confFilePath = $@"{appPath}\db.ini";
         private static string localAppData = Environment.GetEnvironmentVariable("LocalAppData");
@@ -33,10 +32,10 @@ namespace OpenInDB
         private static bool doNotShow = Settings.Default.doNotShow;
         private static bool addToDesktop = Settings.Default.addToDesktop;
         /// <summary>
-        /// This is static, so once OK sets it, later Options instances in the same process also
-        /// save on close.
+        /// Set by this dialog's own OK, so a later Options in the same process saves only after
+        /// its own OK too.
         /// </summary>
-        private static bool saveSettings = false;
+        private bool saveSettings = false;
 
         public Options()
         {
@@ -139,7 +138,8 @@ namespace OpenInDB
         /// <summary>
         /// Same content as Program.WriteDBini, but with the chosen captures folder. "mount c ."
         /// mounts DOSBox's working folder, and the trailing exit closes DOSBox once the editor
-        /// quits. On failure the error is shown and appended to a log in the app folder.
+        /// quits. On failure the error is shown and, where it can be, appended to a log in the app
+        /// folder.
         /// </summary>
         private static void WriteDBini()
         {
@@ -181,9 +181,15 @@ namespace OpenInDB
             {
                 string errorMsg = $@"Error: {ex.Message}";
                 MessageBox.Show(errorMsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                using (StreamWriter sw = new StreamWriter($@"{appPath}\{fileLegalAppTitle}_error.log", true))
+                try
                 {
-                    sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    using (StreamWriter sw = new StreamWriter($@"{appPath}\{fileLegalAppTitle}_error.log", true))
+                    {
+                        sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    }
+                }
+                catch
+                {
                 }
             }
         }

@@ -14,8 +14,8 @@ namespace OpenInDB
     /// </summary>
     internal class Program
     {
-        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
-        private static string appPath = Path.GetDirectoryName(assembPath).Replace("%20", " ");
+        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
+        private static string appPath = Path.GetDirectoryName(assembPath);
         private static string appFilePath = Process.GetCurrentProcess().MainModule.FileName;
         private static string appFileName = Path.GetFileName(appPath);
         private static string appBaseName = Path.GetFileNameWithoutExtension(appFilePath);
@@ -94,9 +94,15 @@ namespace OpenInDB
                     MessageBox.Show(errorMsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     // Launch errors go to error.log, while db.ini write errors go to a separate
                     // log named after fileLegalAppTitle.
-                    using (StreamWriter sw = new StreamWriter($@"{appPath}\error.log", true))
+                    try
                     {
-                        sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                        using (StreamWriter sw = new StreamWriter($@"{appPath}\error.log", true))
+                        {
+                            sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                        }
+                    }
+                    catch
+                    {
                     }
                 }
             }
@@ -146,9 +152,15 @@ namespace OpenInDB
             {
                 string errorMsg = $@"Error: {ex.Message}";
                 MessageBox.Show(errorMsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                using (StreamWriter sw = new StreamWriter($@"{appPath}\{fileLegalAppTitle}_error.log", true))
+                try
                 {
-                    sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    using (StreamWriter sw = new StreamWriter($@"{appPath}\{fileLegalAppTitle}_error.log", true))
+                    {
+                        sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
+                    }
+                }
+                catch
+                {
                 }
             }
         }

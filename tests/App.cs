@@ -30,7 +30,8 @@ namespace OpenInDB.Tests
 
         public static string NewFolder()
         {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            // A name with a letter that a URI escapes.
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"Tü {Guid.NewGuid()}")).FullName;
         }
 
         public string In(string name)

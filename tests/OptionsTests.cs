@@ -15,7 +15,7 @@ namespace OpenInDB.Tests
     public class OptionsTests : IDisposable
     {
         private static readonly string localAppData = App.NewFolder();
-        private static readonly string appPath = Path.GetDirectoryName(new Uri(typeof(Options).Assembly.CodeBase).AbsolutePath);
+        private static readonly string appPath = Path.GetDirectoryName(new Uri(typeof(Options).Assembly.CodeBase).LocalPath);
         private static readonly ApplicationSettingsBase settings;
 
         static OptionsTests()

@@ -35,16 +35,17 @@ namespace OpenInDB.Tests
         }
 
         [Fact]
-        public void Arguments_OptionsOpensTheDialogWhoseCancelSavesNothing_NoneStartsDosBox()
+        public void Arguments_OptionsOpensTheDialogWhoseWriteIniWritesAndCancelSavesNothing_NoneStartsDosBox()
         {
             App app = new App();
             File.WriteAllText(app.Shortcut, "");
             app.LinkDosBox();
             app.Run("other");
             var program = app.Start("Options");
-            // Check "Also Add Options Shortcut to Desktop" (last in tab order), then Cancel.
-            App.Answer(App.OptionsWindow, "shift+Tab space shift+Tab shift+Tab shift+Tab shift+Tab space");
+            // Check "Also Add Options Shortcut to Desktop" (last in tab order), Write INI, then Cancel.
+            App.Answer(App.OptionsWindow, "shift+Tab space shift+Tab shift+Tab space shift+Tab shift+Tab space");
             App.Ends(program);
+            Assert.Contains($"captures= {app.Dir}\\Captures\r\n", File.ReadAllText(app.In("db.ini")));
             Assert.False(File.Exists(app.In("RAN")));
             Assert.Empty(Directory.GetFiles(app.Home, "user.config", SearchOption.AllDirectories));
         }
