@@ -2,7 +2,6 @@ using IWshRuntimeLibrary;
 using OpenInDB.Properties;
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -15,12 +14,7 @@ namespace OpenInDB
     /// </summary>
     public class MsgBox : Form
     {
-        private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
-        private static string appPath = Path.GetDirectoryName(assembPath);
-        private static string appFilePath = Process.GetCurrentProcess().MainModule.FileName;
-        private static string appBaseName = Path.GetFileNameWithoutExtension(appFilePath);
-        private static string optionsLinkName = $"{appBaseName} Options.lnk";
-        private static string optionsLink = $@"{appPath}\{optionsLinkName}";
+        private static string optionsLinkName = $"{Program.appBaseName} Options.lnk";
         private static string desktopLink = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), optionsLinkName);
 
         public MsgBox()
@@ -30,7 +24,7 @@ namespace OpenInDB
 
         private void YesBtn_Click(object sender, EventArgs e)
         {
-            CreateShortcut(optionsLink);
+            CreateShortcut(Program.optionsLink);
             if (Settings.Default.addToDesktop) CreateShortcut(desktopLink);
             Close();
         }
@@ -54,7 +48,7 @@ namespace OpenInDB
                 IWshShortcut shortcut = (IWshShortcut)new WshShell().CreateShortcut(linkPath);
                 shortcut.TargetPath = Application.ExecutablePath;
                 shortcut.Arguments = "Options";
-                shortcut.WorkingDirectory = appPath;
+                shortcut.WorkingDirectory = Program.appPath;
                 shortcut.Save();
             }
             catch (Exception ex)
@@ -63,7 +57,7 @@ namespace OpenInDB
                 MessageBox.Show(errorMsg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 try
                 {
-                    using (StreamWriter sw = new StreamWriter($@"{appPath}\{Program.fileLegalAppTitle}_error.log", true))
+                    using (StreamWriter sw = new StreamWriter($@"{Program.appPath}\{Program.fileLegalAppTitle}_error.log", true))
                     {
                         sw.WriteLine($"Error: {DateTime.Now.ToString("MM / dd / yyyy, h: mm:ss tt")} {errorMsg}");
                     }

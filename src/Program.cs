@@ -15,16 +15,16 @@ namespace OpenInDB
     internal class Program
     {
         private static string assembPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
-        private static string appPath = Path.GetDirectoryName(assembPath);
+        internal static string appPath = Path.GetDirectoryName(assembPath);
         private static string appFilePath = Process.GetCurrentProcess().MainModule.FileName;
         private static string appFileName = Path.GetFileName(appPath);
-        private static string appBaseName = Path.GetFileNameWithoutExtension(appFilePath);
+        internal static string appBaseName = Path.GetFileNameWithoutExtension(appFilePath);
         private static string dbPath = $@"{appPath}\DB.EXE";
         private static string confFilePath = $@"{appPath}\db.ini";
         /// <summary>
         /// For example, running "OpenInDB.exe" looks for "OpenInDB Options.lnk" beside it.
         /// </summary>
-        private static string optionsLink = $@"{appPath}\{appBaseName} Options.lnk";
+        internal static string optionsLink = $@"{appPath}\{appBaseName} Options.lnk";
         public static string appTitle = "BRIBERIX's MT32 Editor/Librarian";
         public static string fileLegalAppTitle = "PriveTo Mt-32 Editor-Librarian";
         private static string autoexec = "MT32.EXE";
