@@ -47,7 +47,7 @@ namespace OpenInDB
                 return;
             }
             // write dosbox conf if does not exist
-            if (!File.Exists($@"{appPath}\db.ini")) WriteDBini();
+            if (!File.Exists(confFilePath)) WriteDBini();
             // show warning options shortcut is not there
             if (!File.Exists(optionsLink) && !doNotShow)
             {
@@ -71,7 +71,7 @@ namespace OpenInDB
                 return;
             }
             // start dosbox and load editor
-            if (File.Exists($@"{appPath}\DB.EXE"))
+            if (File.Exists(dbPath))
             {
                 Process p = new Process();
                 try
