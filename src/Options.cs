@@ -106,9 +106,9 @@ namespace OpenInDB
         {
             // user.config sits in the folder of the per-user configuration path. It may not exist
             // until settings have been saved once, and any failure to open it is ignored.
-            string configFolder = ConfigurationManager
+            string configPath = ConfigurationManager
               .OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
-            string configFile = Path.GetDirectoryName(configFolder) + "\\user.config";
+            string configFile = Path.GetDirectoryName(configPath) + "\\user.config";
             try
             {
                 Process.Start(configFile);
